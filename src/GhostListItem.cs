@@ -1,0 +1,25 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class GhostListItem : MonoBehaviour {
+    public Ghost recording;
+    public SpriteRenderer background;
+    public TextMesh timeText;
+    public TextMesh dateText;
+    public InputElement deleteButton;
+    public bool isSelected;
+
+    public InputElement input {
+        get {
+            return GetComponent<InputElement>();
+        }
+    }
+
+    public void SetSelected(bool isSelected) {
+        this.isSelected = isSelected;
+    }
+
+    void Update() {
+        background.color = Color.Lerp(background.color, isSelected ? ColorSettings.WhiteHighlight : ColorSettings.Clear, Time.deltaTime * 5f);
+    }
+}

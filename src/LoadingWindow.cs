@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class LoadingWindow : MonoBehaviour {
+    void OnEnable() {
+        Debug.Log("Loading..");
+    }
+}

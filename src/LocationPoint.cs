@@ -1,0 +1,6 @@
+public class LocationPoint {
+    public float offset;
+    public float latitude;
+    public float longitude;
+    public float distance;
+}

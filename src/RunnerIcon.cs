@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class RunnerIcon : MonoBehaviour
+{
+    public TextMesh nameText;
+    public TextMesh distanceText;
+}
