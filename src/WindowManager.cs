@@ -71,7 +71,7 @@ public class WindowManager : MonoBehaviour
 		}
 		ShowSoloRunWindow();
 	}
-	public static void OpenOverlay(string message, bool acceptOnly, Action<bool> OnCloseOverlay)
+	public static void OpenOverlay(string message, bool acceptOnly, Action<bool> OnCloseOverlay = null)
 	{
 		instance.overlay.messageText.text = message;
 		instance.OnCloseOverlay = OnCloseOverlay;
