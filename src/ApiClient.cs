@@ -172,7 +172,7 @@ public class ApiClient : MonoBehaviour {
         if(selfBestServer == null) {
             Debug.LogWarning("Add ghost to cache from local ghost");
             GroupOverview.ghosts.Add(bestPendingSave);
-        } else if(selfBestServer.RealDuration < bestPendingSave.RealDuration) {
+        } else if(selfBestServer.RealDuration > bestPendingSave.RealDuration) {
             Debug.LogWarning("Replacing ghost from cache with new local ghost");
             GroupOverview.ghosts.Remove(selfBestServer);
             GroupOverview.ghosts.Add(bestPendingSave);
