@@ -72,6 +72,14 @@ public class TestScene {
         }
     }
 
+    // Lets late answers from the server arrive.
+    public void Settle() {
+        for (int i = 0; i < 20; i++) {
+            Thread.Sleep(10);
+            Frames();
+        }
+    }
+
     public void Tap(string path) {
         var target = Player.Find(path);
         Assert.True(target != null, "no object " + path);

@@ -25,7 +25,8 @@ public static class Player {
     // Containers that hold an element of the same script in the scene.
     static readonly Dictionary<string, string> Containers = new Dictionary<string, string> {
         { "waitingMessage", "waitingContainer" }, { "codeInput", "inputContainer" }, { "joinButton", "inputContainer" },
-        { "createButton", "inputContainer" }, { "codeText", "inGroup" }, { "leaveGroupButton", "inGroup" }, { "joinGroupButton", "noGroup" }
+        { "createButton", "inputContainer" }, { "codeText", "inGroup" }, { "leaveGroupButton", "inGroup" }, { "joinGroupButton", "noGroup" },
+        { "previousRunText", "previousRunContainer" }
     };
 
     // Builds the scene inactive, wires it, then activates it.
@@ -82,7 +83,7 @@ public static class Player {
                     go.transform.localPosition = new Vector3(0, 3, 0);
                 }
                 if (field.Name.EndsWith("verlay")) {
-                    go.transform.localPosition = new Vector3(0, 0, -2);
+                    go.transform.localPosition = new Vector3(0, 0, field.Name == "overlay" ? -3 : -2);
                 }
                 go.SetActive(!isList && (field.Name == "usernameWindow" || !field.Name.EndsWith("Window") && !field.Name.EndsWith("verlay")));
             } else {
