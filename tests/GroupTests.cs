@@ -25,6 +25,7 @@ public class GroupTests {
         float previous;
         ApiClient.Save(ghost, out previous);
         scene.Until(() => ghost.isSaved);
+        scene.Settle();
         return ghost;
     }
 
