@@ -4,16 +4,9 @@ using UnityEngine;
 using Xunit;
 
 public class AppTests {
-    static TestScene SoloScreen() {
-        var scene = new TestScene(true, "alice");
-        scene.Tap("usernameWindow/startButton");
-        scene.Frames(30);
-        return scene;
-    }
-
     [Fact]
     public void SettingsShowTheGroupLeaveOnlyOnAcceptAndKeepTheVoiceInterval() {
-        var scene = SoloScreen();
+        var scene = TestScene.SoloScreen();
         scene.Tap("soloWindow/settingsButton");
         scene.Tap("settingsOverlay/voiceBSetting");
         scene.Frames(10);
@@ -44,7 +37,7 @@ public class AppTests {
 
     [Fact]
     public void TheMenuSwitchesScreensOnlyWhileOpen() {
-        var scene = SoloScreen();
+        var scene = TestScene.SoloScreen();
         Assert.Equal(-4.6f, scene.manager.menu.transform.position.y, 0.01);
         scene.Tap("menu/trophyButton");
         Assert.True(scene.manager.trophyWindow.gameObject.activeSelf);

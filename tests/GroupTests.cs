@@ -4,12 +4,9 @@ using Xunit;
 
 public class GroupTests {
     // Alice on the group screen's side of the menu, with the API stand-in running.
-    static TestScene Menu(string username = "alice") {
+    static TestScene Menu() {
         TestScene.Server();
-        var scene = new TestScene(true, username);
-        scene.Tap("usernameWindow/startButton");
-        scene.Frames(30);
-        return scene;
+        return TestScene.SoloScreen();
     }
 
     static string CreateGroup(TestScene scene, string username) {
@@ -132,9 +129,7 @@ public class GroupTests {
     static void ChallengeRun(TestScene scene, double seconds) {
         scene.Tap("menu/multiButton");
         scene.Until(() => ApiClient.GroupOverview != null);
-        scene.Tap("multiWindow/startButton");
-        scene.Run(1, 0);
-        scene.Tap("runWindow/startButton");
+        scene.StartRun("multiWindow/startButton");
         scene.Run(11, 101, seconds / 10);
     }
 

@@ -4,7 +4,7 @@ using Xunit;
 
 public class SoloTests {
     [Fact]
-    public void PlayerNameIsCheckedKeptAndOpensTheSoloScreen() {
+    public void PlayerNameIsCheckedKeptAndOpensTheTestScene.SoloScreen() {
         var scene = new TestScene();
         scene.Tap("usernameWindow/startButton");
         Assert.Contains("usernameWindow/username: <color=\"#FF0000\">Username</color>", scene.Show());
@@ -20,21 +20,11 @@ public class SoloTests {
         Assert.False(scene.manager.usernameWindow.gameObject.activeSelf);
     }
 
-    static TestScene SoloScreen(params Ghost[] ghosts) {
-        var scene = new TestScene(true, "alice");
-        foreach (var ghost in ghosts) {
-            GhostCache.Save(ghost);
-        }
-        scene.Tap("usernameWindow/startButton");
-        scene.Frames(10);
-        return scene;
-    }
-
     [Fact]
     public void SoloScreenListsTheRunsOfADistanceFastestFirst() {
         var slow = TestScene.Ghost("alice", 3000, 1200);
         var fast = TestScene.Ghost("alice", 3000, 900);
-        var scene = SoloScreen(slow, fast, TestScene.Ghost("alice", 1000, 300));
+        var scene = TestScene.SoloScreen(slow, fast, TestScene.Ghost("alice", 1000, 300));
         Assert.Contains("soloWindow/itemPrefab(Clone)/timeText: 00:05:00", scene.Show());
         scene.Tap("soloWindow/buttonB");
         scene.Frames(10);
@@ -54,7 +44,7 @@ public class SoloTests {
     [Fact]
     public void DeleteRemovesTheRunFile() {
         var ghost = TestScene.Ghost("alice", 1000, 300);
-        var scene = SoloScreen(ghost, TestScene.Ghost("alice", 1000, 400));
+        var scene = TestScene.SoloScreen(ghost, TestScene.Ghost("alice", 1000, 400));
         Assert.Null(Player.Find("soloWindow/itemPrefab(Clone)[1]/deleteButton"));
         scene.Tap("soloWindow/deleteButton");
         Assert.NotNull(Player.Find("soloWindow/itemPrefab(Clone)[2]/deleteButton"));
@@ -70,7 +60,7 @@ public class SoloTests {
     [Fact]
     public void ARunAgainstAGhostIsRecordedCutSavedAndRanked() {
         var ghost = TestScene.Ghost("bob", 1000, 200);
-        var scene = SoloScreen(ghost);
+        var scene = TestScene.SoloScreen(ghost);
         scene.Tap("soloWindow/startButton");
         Assert.Contains("waitingMessage: Weak GPS Signal..", scene.Show());
         scene.Run(1, 0, 1, 25);
@@ -104,10 +94,8 @@ public class SoloTests {
 
     [Fact]
     public void CancelKeepsNoUnfinishedRun() {
-        var scene = SoloScreen();
-        scene.Tap("soloWindow/startButton");
-        scene.Run(1, 0);
-        scene.Tap("runWindow/startButton");
+        var scene = TestScene.SoloScreen();
+        scene.StartRun("soloWindow/startButton");
         scene.Run(5, 50);
         scene.Tap("runWindow/cancelButton");
         Assert.False(Recorder.IsRecording);
@@ -117,13 +105,11 @@ public class SoloTests {
 
     [Fact]
     public void VoiceUpdatesNameTheGhostsAtTheSetInterval() {
-        var scene = SoloScreen(TestScene.Ghost("bob", 1000, 200));
+        var scene = TestScene.SoloScreen(TestScene.Ghost("bob", 1000, 200));
         scene.Tap("soloWindow/settingsButton");
         scene.Tap("settingsOverlay/voiceBSetting");
         scene.Tap("settingsOverlay/closeButton");
-        scene.Tap("soloWindow/startButton");
-        scene.Run(1, 0);
-        scene.Tap("runWindow/startButton");
+        scene.StartRun("soloWindow/startButton");
         scene.Run(3, 300, 30);
         Assert.Equal("speech: 600 metres. bob 300 metres behind.\n", scene.output.ToString());
     }

@@ -39,6 +39,17 @@ public class TestScene {
         }
     }
 
+    // Alice on the solo screen, with her saved runs, the menu open.
+    public static TestScene SoloScreen(params Ghost[] ghosts) {
+        var scene = new TestScene(true, "alice");
+        foreach (var ghost in ghosts) {
+            GhostCache.Save(ghost);
+        }
+        scene.Tap("usernameWindow/startButton");
+        scene.Frames(30);
+        return scene;
+    }
+
     // The API stand-in on a free port, reached through the proxy setting.
     public static void Server(bool running = true) {
         if (port == 0) {
@@ -107,6 +118,13 @@ public class TestScene {
             Gps.Fix(i * seconds, 51.5 + i * metres / 111195, -0.12, accuracy);
             Frames();
         }
+    }
+
+    // From a start button to a recording run, once a good fix has come.
+    public void StartRun(string startButton) {
+        Tap(startButton);
+        Run(1, 0);
+        Tap("runWindow/startButton");
     }
 
     public static Ghost Ghost(string username, int distanceTarget, float seconds) {
