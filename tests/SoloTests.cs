@@ -4,7 +4,7 @@ using Xunit;
 
 public class SoloTests {
     [Fact]
-    public void PlayerNameIsCheckedKeptAndOpensTheTestScene.SoloScreen() {
+    public void PlayerNameIsCheckedKeptAndOpensTheSoloScreen() {
         var scene = new TestScene();
         scene.Tap("usernameWindow/startButton");
         Assert.Contains("usernameWindow/username: <color=\"#FF0000\">Username</color>", scene.Show());
