@@ -97,8 +97,8 @@ public static class Player {
             field.SetValue(owner, value);
         }
         foreach (var pair in Containers) {
-            var child = Child(owner.transform, pair.Key);
-            var container = Child(owner.transform, pair.Value);
+            var child = Children(owner.transform).FirstOrDefault(t => t.gameObject.name == pair.Key);
+            var container = Children(owner.transform).FirstOrDefault(t => t.gameObject.name == pair.Value);
             if (child != null && container != null) {
                 child.parent = container;
             }
@@ -126,15 +126,6 @@ public static class Player {
             ((SpriteRenderer)background.GetValue(component)).color = new Color(1, 1, 1, 0);
         }
         return component;
-    }
-
-    static Transform Child(Transform parent, string name) {
-        for (int i = 0; i < parent.childCount; i++) {
-            if (parent.GetChild(i).gameObject.name == name) {
-                return parent.GetChild(i);
-            }
-        }
-        return null;
     }
 
     // "a/b[2]/c": from a root, or from WindowManager down; [N] is the N-th active one of equal names.

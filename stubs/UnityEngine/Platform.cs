@@ -90,11 +90,7 @@ namespace UnityEngine {
         static string loadedFrom;
 
         static string FilePath {
-            get { return Path.Combine(dataFolder, "prefs.json"); }
-        }
-
-        static string dataFolder {
-            get { return Application.dataFolder; }
+            get { return Path.Combine(Application.dataFolder, "prefs.json"); }
         }
 
         static Dictionary<string, string> Values {
@@ -114,7 +110,7 @@ namespace UnityEngine {
 
         public static void SetString(string key, string value) {
             Values[key] = value;
-            Directory.CreateDirectory(dataFolder);
+            Directory.CreateDirectory(Application.dataFolder);
             File.WriteAllText(FilePath, JsonSerializer.Serialize(values));
         }
 
