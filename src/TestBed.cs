@@ -26,6 +26,7 @@ public class TestBed : MonoBehaviour
 			yield return new WaitForSeconds (UnityEngine.Random.Range (0.5f, 2.0f));
 			float nextLat = lat + 0.0001f;		
 			distance += (float)LocationUtils.Distance (lat, lon, nextLat, lon);		
+			lat = nextLat;
 			recording.Add (lat, lon, (float)(DateTime.UtcNow - starTime).TotalSeconds, distance);
 		}
 	}

@@ -259,6 +259,8 @@ public class ComponentTests {
         scene.Frames();
         Assert.True(bed._result > 0);
         Assert.Equal(0.2f, bed.timeAtDistance, 0.001);
+        var points = ((Ghost)typeof(TestBed).GetField("recording", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(bed)).points;
+        Assert.Equal(points[points.Count - 1].distance, LocationUtils.Distance(0, 0, points[points.Count - 1].latitude, 0), 1.0);
     }
 
     [Fact]
