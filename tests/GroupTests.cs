@@ -45,8 +45,12 @@ public class GroupTests {
         scene.Tap("joinCreateGroupWindow/inputContainer/createButton");
         scene.Until(() => ApiClient.Group != null);
         scene.Frames();
-        Assert.Contains("joinCreateGroupWindow/groupCodes: " + ApiClient.Group, scene.Show());
+        Assert.Contains("joinCreateGroupWindow/createdContainer/groupCodes: " + ApiClient.Group, scene.Show());
         Assert.True(scene.manager.joinCreateGroupWindow.createdContainer.activeSelf);
+        ApiClient.LeaveGroup();
+        scene.Tap("menu/singleButton");
+        scene.Tap("menu/multiButton");
+        Assert.DoesNotContain("groupCodes", scene.Show());
     }
 
     [Fact]
@@ -88,8 +92,8 @@ public class GroupTests {
         scene.Until(() => ApiClient.Group == code);
         scene.Frames();
         Assert.True(scene.manager.joinCreateGroupWindow.joinedContainer.activeSelf);
-        Assert.Contains("joinCreateGroupWindow/groupCodes: " + code, scene.Show());
-        scene.Tap("joinCreateGroupWindow/continueButtons");
+        Assert.Contains("joinCreateGroupWindow/joinedContainer/groupCodes: " + code, scene.Show());
+        scene.Tap("joinCreateGroupWindow/joinedContainer/continueButtons");
         Assert.True(scene.manager.multiWindow.gameObject.activeSelf);
     }
 
@@ -104,7 +108,7 @@ public class GroupTests {
         Assert.Contains("multiWindow/itemPrefab(Clone)/background [selected]\nmultiWindow/itemPrefab(Clone)/timeText: 00:03:20\nmultiWindow/itemPrefab(Clone)/usernameText: bob\nmultiWindow/itemPrefab(Clone)/rankText: 1", screen);
         ApiClient.GroupOverview.ghosts[0].isSaved = false;
         scene.Frames();
-        Assert.Contains(scene.manager.multiWindow.All(), i => i.spinner.activeSelf);
+        Assert.Contains("multiWindow/itemPrefab(Clone)/spinner\n", scene.Show());
         int reloads = 0;
         ApiClient.OnGroupReload += () => reloads++;
         scene.Frames(1, 16);

@@ -47,7 +47,7 @@ public class SoloTests {
         var scene = TestScene.SoloScreen(ghost, TestScene.Ghost("alice", 1000, 400));
         Assert.Null(Player.Find("soloWindow/itemPrefab(Clone)[1]/deleteButton"));
         scene.Tap("soloWindow/deleteButton");
-        Assert.NotNull(Player.Find("soloWindow/itemPrefab(Clone)[2]/deleteButton"));
+        Assert.Contains("soloWindow/itemPrefab(Clone)[2]/deleteButton\n", scene.Show());
         scene.Tap("soloWindow/itemPrefab(Clone)[1]/deleteButton");
         Assert.False(Cache.Exists(ghost._id));
         Assert.Equal(1, scene.manager.soloWindow.Count);

@@ -3,7 +3,7 @@
  * code, runs about 30 frames a second and takes one command a line from standard input, or from
  * the file named on its command line:
  *   tap PATH     press and release at the centre of the object (names joined by /, [N]: the N-th of equal names)
- *   type TEXT    types into the open on-screen keyboard; enter closes it
+ *   type TEXT    makes TEXT the open on-screen keyboard's text; enter closes it
  *   gps FILE     plays lines "seconds,latitude,longitude,accuracy" in real time
  *   wait SECONDS, pause, resume, show, quit
  */
@@ -22,11 +22,12 @@ using UnityEngine;
 public static class Player {
     public static List<GameObject> roots = new List<GameObject>();
 
-    // Containers that hold an element of the same script in the scene.
+    // Containers that hold an element of the same script in the scene; an array has one element in each of its containers.
     static readonly Dictionary<string, string> Containers = new Dictionary<string, string> {
         { "waitingMessage", "waitingContainer" }, { "codeInput", "inputContainer" }, { "joinButton", "inputContainer" },
         { "createButton", "inputContainer" }, { "codeText", "inGroup" }, { "leaveGroupButton", "inGroup" }, { "joinGroupButton", "noGroup" },
-        { "previousRunText", "previousRunContainer" }
+        { "previousRunText", "previousRunContainer" }, { "groupCodes", "createdContainer,joinedContainer" },
+        { "continueButtons", "createdContainer,joinedContainer" }
     };
 
     // Builds the scene inactive, wires it, then activates it.
@@ -67,14 +68,20 @@ public static class Player {
         int place = 0;
         foreach (var field in owner.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance)) {
             var type = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType;
-            object value;
-            if (type == typeof(Sprite)) {
-                value = new Sprite();
-            } else if (type == typeof(GameObject) || type == typeof(TextMesh) || type == typeof(SpriteRenderer) || type.Assembly == typeof(WindowManager).Assembly && typeof(Component).IsAssignableFrom(type)) {
+            if (type != typeof(Sprite) && type != typeof(GameObject) && type != typeof(TextMesh) && type != typeof(SpriteRenderer) && !(type.Assembly == typeof(WindowManager).Assembly && typeof(Component).IsAssignableFrom(type))) {
+                continue;
+            }
+            string containers;
+            var array = Array.CreateInstance(type, Containers.TryGetValue(field.Name, out containers) ? containers.Split(',').Length : 1);
+            for (int i = 0; i < array.Length; i++) {
+                if (type == typeof(Sprite)) {
+                    array.SetValue(new Sprite(), i);
+                    continue;
+                }
                 var go = new GameObject(field.Name);
                 go.transform.parent = owner.transform;
                 bool isList = field.Name == "itemPrefab" || field.Name == "prefab";
-                value = type == typeof(GameObject) ? go : Add(go, type, isList);
+                array.SetValue(type == typeof(GameObject) ? go : Add(go, type, isList), i);
                 if (go.GetComponent<InputElement>() != null || go.GetComponent<TextMesh>() != null) {
                     go.transform.localPosition = inRow ? new Vector3(0.9f * place - 2, 0, -0.5f) : new Vector3(0.8f * (place % 7) - 2.4f, 4.5f - 0.5f * (place / 7), 0);
                     place++;
@@ -86,21 +93,16 @@ public static class Player {
                     go.transform.localPosition = new Vector3(0, 0, field.Name == "overlay" ? -3 : -2);
                 }
                 go.SetActive(!isList && (field.Name == "usernameWindow" || !field.Name.EndsWith("Window") && !field.Name.EndsWith("verlay")));
-            } else {
-                continue;
             }
-            if (field.FieldType.IsArray) {
-                var array = Array.CreateInstance(type, 1);
-                array.SetValue(value, 0);
-                value = array;
-            }
-            field.SetValue(owner, value);
+            field.SetValue(owner, field.FieldType.IsArray ? array : array.GetValue(0));
         }
         foreach (var pair in Containers) {
-            var child = Children(owner.transform).FirstOrDefault(t => t.gameObject.name == pair.Key);
-            var container = Children(owner.transform).FirstOrDefault(t => t.gameObject.name == pair.Value);
-            if (child != null && container != null) {
-                child.parent = container;
+            foreach (var name in pair.Value.Split(',')) {
+                var child = Children(owner.transform).FirstOrDefault(t => t.gameObject.name == pair.Key);
+                var container = Children(owner.transform).FirstOrDefault(t => t.gameObject.name == name);
+                if (child != null && container != null) {
+                    child.parent = container;
+                }
             }
         }
     }
@@ -171,16 +173,19 @@ public static class Player {
         output.WriteLine();
     }
 
+    // A text with its path; a button (not the camera) without text, or a bare object with no active child, by path alone.
     static void Print(Transform t, string path, TextWriter output) {
         var text = t.GetComponent<TextMesh>();
+        var children = Children(t).Where(c => c.gameObject.activeSelf).ToList();
         if (text != null && !string.IsNullOrEmpty(text.text)) {
             output.WriteLine(path + ": " + text.text);
+        } else if (t.GetComponent<InputElement>() != null && t.GetComponent<InputCamera>() == null || t.gameObject.GetComponents<Component>().Length == 1 && children.Count == 0) {
+            output.WriteLine(path);
         }
         var sprite = t.GetComponent<SpriteRenderer>();
         if (t.gameObject.name == "background" && sprite.color.a > 0.2f) {
             output.WriteLine(path + " [selected]");
         }
-        var children = Children(t).Where(c => c.gameObject.activeSelf).ToList();
         foreach (var child in children) {
             var name = child.gameObject.name;
             var same = children.Where(c => c.gameObject.name == name).ToList();
@@ -239,13 +244,17 @@ public static class Player {
                     if (TouchScreenKeyboard.current == null) {
                         Console.Error.WriteLine("no keyboard open");
                     } else if (words[0] == "type") {
-                        TouchScreenKeyboard.current.text += argument;
+                        TouchScreenKeyboard.current.text = argument;
                     } else {
                         TouchScreenKeyboard.current.done = true;
                     }
                     break;
                 case "gps":
-                    Gps.Play(argument);
+                    if (File.Exists(argument)) {
+                        Gps.Play(argument);
+                    } else {
+                        Console.Error.WriteLine("no file " + argument);
+                    }
                     break;
                 case "wait":
                     waitUntil = clock.Elapsed.TotalSeconds + double.Parse(argument, CultureInfo.InvariantCulture);
