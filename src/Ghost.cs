@@ -139,7 +139,7 @@ public class Ghost {
         if(distance < 1000) {
             return distance + "m";
         } else {
-            return (distance / 1000) + "km";
+            return (distance / 1000f) + "km";
         }
     }
 }

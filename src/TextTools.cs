@@ -4,17 +4,17 @@ public static class TextTools
 		
 	public static string ToPlace(int i)
 	{
-		if (i == 0)
+		if (i % 10 == 0 && i % 100 != 10)
 		{
-			return "1st";
+			return (i + 1) + "st";
 		}		
-		if (i == 1)
+		if (i % 10 == 1 && i % 100 != 11)
 		{
-			return "2nd";
+			return (i + 1) + "nd";
 		}
-		if (i == 2)
+		if (i % 10 == 2 && i % 100 != 12)
 		{
-			return "3rd";
+			return (i + 1) + "rd";
 		}
 		return (i + 1) + "th";
 	}

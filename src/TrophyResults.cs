@@ -31,13 +31,18 @@ public class TrophyResults : PrefabList<TrophyResultsItem>
 				item.scoreText.text = "x" + resultItem.score.ToString("N0");
 				item.durationText.text = TextTools.ToTime(TimeSpan.FromSeconds(resultItem.duration));
 				item.scoreText.gameObject.SetActive(resultItem.score != 0);
-				item.placementText.text = Count + ".";
 			}
 		}
 		Sort((a, b) =>
 		{
 			return a.duration == b.duration ? 0 : a.duration < b.duration ? -1 : 1;
 		});
+
+		int placement = 0;
+		foreach (TrophyResultsItem item in All())
+		{
+			item.placementText.text = ++placement + ".";
+		}
 
 
 		noItemsContainer.gameObject.SetActive(Count == 0);

@@ -84,10 +84,11 @@ public class WindowManager : MonoBehaviour
 	public static void CloseOverlay(bool accept)
 	{
 		instance.overlay.gameObject.SetActive(false);
-		if (instance.OnCloseOverlay != null)
+		Action<bool> OnCloseOverlay = instance.OnCloseOverlay;
+		instance.OnCloseOverlay = null;
+		if (OnCloseOverlay != null)
 		{
-			instance.OnCloseOverlay(accept);
-			instance.OnCloseOverlay = null;
+			OnCloseOverlay(accept);
 		}
 	}
 

@@ -52,6 +52,7 @@ public class StorageAndMathsTests {
         Assert.Equal(new[] { "1st", "2nd", "3rd", "4th", "11th" }, Array.ConvertAll(new[] { 0, 1, 2, 3, 10 }, TextTools.ToPlace));
         Assert.Equal("01:02:03", TextTools.ToTime(new TimeSpan(1, 2, 3)));
         Assert.Equal(1853.2, LocationUtils.Distance(51.5, -0.12, 51.5 + 1 / 60.0, -0.12), 1);
+        Assert.Equal(0, LocationUtils.Distance(0.08, 0, 0.08, 0));
         Assert.Equal(new DateTime(2026, 12, 18, 10, 0, 0), Ghost.Time(Ghost.TimeStamp(new DateTime(2026, 12, 18, 10, 0, 0))));
     }
 }

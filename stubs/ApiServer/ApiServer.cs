@@ -58,7 +58,7 @@ public static class ApiServer {
         if (!groups.TryGetValue(code, out members)) {
             return new JsonObject { ["code"] = 404 };
         }
-        var runs = members.Values.Where(r => r != null && (int)r["challenge"] == challenge).OrderBy(r => (double)r["duration"]).ToList();
+        var runs = members.Values.Where(r => r != null && (int)r["challenge"] == challenge).ToList();
         Func<JsonObject, int> score = run => run == null || (int)run["challenge"] != challenge ? 0 : runs.Count(r => (double)r["duration"] > (double)run["duration"]);
         switch (call) {
             case "joingroup":
