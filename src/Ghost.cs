@@ -33,15 +33,15 @@ public class Ghost {
         }
     }
 
-    public void Concat(float targetDisance) {
+    public void Concat(float targetDistance) {
         for(int i = 1; i < points.Count; i ++) {
             var previousPoint = points[i-1];
             var nextPoint = points[i];
 
-            if(nextPoint.distance >= targetDisance) {
-                float percent = 1 - ((nextPoint.distance - targetDisance) / (nextPoint.distance - previousPoint.distance));
+            if(nextPoint.distance >= targetDistance) {
+                float percent = 1 - ((nextPoint.distance - targetDistance) / (nextPoint.distance - previousPoint.distance));
 
-                nextPoint.distance = targetDisance;
+                nextPoint.distance = targetDistance;
                 nextPoint.offset = Mathf.Lerp(previousPoint.offset, nextPoint.offset, percent);
 
                 points.RemoveRange(i + 1, points.Count - (i + 1));
@@ -64,7 +64,7 @@ public class Ghost {
             });
         }
 
-       return JsonData.Serlialize(new Dictionary<string, object> {
+       return JsonData.Serialize(new Dictionary<string, object> {
             {"_id", _id},
             {"username", username},
             {"start", Ghost.TimeStamp(start)},

@@ -62,7 +62,7 @@ public class JsonData {
         return node.ToJsonString();
     }
 
-    public static string Serlialize(Dictionary<string, object> data) {
+    public static string Serialize(Dictionary<string, object> data) {
         return MiniJSON.Serialize(data);
     }
 }

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-/// <summary>Normaised view camera.</summary>
+/// <summary>Normalised view camera.</summary>
 [ExecuteInEditMode]
 [RequireComponent (typeof (Camera))]
 public class NormalisedViewCamera : MonoBehaviour {

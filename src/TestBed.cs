@@ -19,7 +19,7 @@ public class TestBed : MonoBehaviour
 	IEnumerator Run()
 	{
 			float distance = 0f;
-			DateTime starTime = DateTime.UtcNow;
+			DateTime startTime = DateTime.UtcNow;
 			recording.Add(lat, lon, 0, distance);
 		while (enabled)
 		{
@@ -27,7 +27,7 @@ public class TestBed : MonoBehaviour
 			float nextLat = lat + 0.0001f;		
 			distance += (float)LocationUtils.Distance (lat, lon, nextLat, lon);		
 			lat = nextLat;
-			recording.Add (lat, lon, (float)(DateTime.UtcNow - starTime).TotalSeconds, distance);
+			recording.Add (lat, lon, (float)(DateTime.UtcNow - startTime).TotalSeconds, distance);
 		}
 	}
 

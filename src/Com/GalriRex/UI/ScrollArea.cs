@@ -69,7 +69,7 @@ namespace Com.GalriRex.UI {
             target.transform.localPosition = new Vector3(0, Mathf.Clamp(target.transform.localPosition.y, 0, Mathf.Max(0, content.size.y - bounds.size.y)), 1);
         }
 
-        float RectictY () {
+        float RestrictY () {
             float maxOffset = Mathf.Max(0, content.height - bounds.height);
             return Mathf.Clamp(localContentPosition.y, bounds.yMin - maxOffset, bounds.yMax + content.height + maxOffset);
         }
