@@ -17,8 +17,8 @@ public class ApiClient : MonoBehaviour {
 
     public static string Group {
         get {
-            string username = PlayerPrefs.GetString("Group", null);
-            return string.IsNullOrEmpty(username) ? null : username;
+            string group = PlayerPrefs.GetString("Group", null);
+            return string.IsNullOrEmpty(group) ? null : group;
         } set {
             PlayerPrefs.SetString("Group", value);
         }

@@ -58,16 +58,16 @@ public class RunLine : MonoBehaviour
             var icon = icons[run._id];
             icon.transform.localPosition = Vector3.Lerp(icon.transform.localPosition, new Vector3(0, prefab.transform.localPosition.y + change / 20, 0), Time.deltaTime * 5);
             icon.nameText.text = run.username;
-            int change2 = (int)change;
-            icon.distanceText.text = (change2 > 0 ?"+":"") +change2.ToString("N0") + "m";
+            int wholeChange = (int)change;
+            icon.distanceText.text = (wholeChange > 0 ?"+":"") +wholeChange.ToString("N0") + "m";
         }
 
         positionText.text = TextTools.ToPlace(Position(distance, time)) + " Place";
     }
 
-    void Remove(string username)
+    void Remove(string id)
     {
-        Destroy(icons[username].gameObject);
-        icons.Remove(username);
+        Destroy(icons[id].gameObject);
+        icons.Remove(id);
     }
 }
