@@ -22,7 +22,7 @@ public class PrefabList<T>: MonoBehaviour where T: MonoBehaviour
 
     public T Add()
     {
-        T item = (Instantiate(itemPrefab, itemPrefab.transform.localPosition + new Vector3(0, items.Count * -height, 0), Quaternion.identity, itemPrefab.transform.parent) as T);
+        T item = Instantiate(itemPrefab, itemPrefab.transform.localPosition + new Vector3(0, items.Count * -height, 0), Quaternion.identity, itemPrefab.transform.parent);
         items.Add(item);
 
         item.gameObject.SetActive(true);

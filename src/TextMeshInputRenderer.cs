@@ -111,8 +111,7 @@ public class TextMeshInputRenderer : MonoBehaviour {
     {
         // Only RGB is written, so alpha has no effect. The Color32 conversion maps channels to
         // 0-255, so Color.red gives "FF0000".
-        string hex = color.r.ToString("X2") + color.g.ToString("X2") + color.b.ToString("X2");
-        return hex;
+        return color.r.ToString("X2") + color.g.ToString("X2") + color.b.ToString("X2");
     }
 
     Color HexToColor(string hex)

@@ -14,8 +14,7 @@ public static class UnityWebRequestExtensions
 		uH.contentType = "application/json";
 		request.uploadHandler = uH;
 		request.SetRequestHeader("Content-Type", "application/json");
-		DownloadHandlerBuffer dH = new DownloadHandlerBuffer();
-		request.downloadHandler = dH;
+		request.downloadHandler = new DownloadHandlerBuffer();
 
 		using(request)
 		{
